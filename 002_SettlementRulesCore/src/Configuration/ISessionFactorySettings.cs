@@ -1,0 +1,12 @@
+namespace SettlementRules.Core.Configuration
+{
+    /// <summary>
+    /// Settings contract for choosing the session factory.
+    /// </summary>
+    public interface ISessionFactorySettings
+    {
+        string FactoryKey { get; set; }
+        string FactoryName { get; set; }
+
+    }
+}
