@@ -53,8 +53,8 @@ namespace SettlementRules.Core.Services
                 criteria.Add(Restrictions.Eq("TransactionLog.RuleCode", searchParams.RuleCode));
             }
 
-            // PaymentStatus.None means any status. Other values are compared by their int value.
-            if (searchParams.SelectedPaymentStatus != Enums.PaymentStatus.None)
+            // PaymentStatus.NONE means any status. Other values are compared by their int value.
+            if (searchParams.SelectedPaymentStatus != Enums.PaymentStatus.NONE)
             {
                 criteria.Add(Restrictions.Eq("TransactionLog.PaymentStatusId", (int)searchParams.SelectedPaymentStatus));
             }

@@ -16,9 +16,6 @@ using SettlementRules.Core.Logger.Contracts;
 using SettlementRules.Core.Models;
 using SettlementRules.Web.Controllers.Handlers.Contracts;
 using SettlementRules.Core.Utilities;
-using SettlementRules.Core.ViewModels;
-using SettlementRules.Web.Models.RestModels.Request;
-using SettlementRules.Web.Models.RestModels.Response;
 using SettlementRules.Web.Models.ViewModels;
 
 namespace SetttlementRules.Web.Controllers
@@ -67,7 +64,7 @@ namespace SetttlementRules.Web.Controllers
         {
             try
             {
-                if (model.ShareType == SettlementShareType.Deduction && model.Deduction < 1)
+                if (model.ShareType == SettlementShareType.Flat && model.Deduction < 1)
                 {
                     log.Info($"Deduction amount needs to be configure. Deduction amount {model.Deduction}");
                     this.BindAccountViewBag();
@@ -132,7 +129,7 @@ namespace SetttlementRules.Web.Controllers
                 var modelDump = JsonConvert.SerializeObject(model);
                 log.Info($"update rule details. dump::: {modelDump}. Username::{user.UserName}");
 
-                if (model.SettlementShareType == SettlementShareType.Deduction && model.Deduction < 1)
+                if (model.SettlementShareType == SettlementShareType.Flat && model.Deduction < 1)
                 {
                     log.Info($"Deduction amount needs to be configure. Deduction amount {model.Deduction}");
                     this.BindAccountViewBag();

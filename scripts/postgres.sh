@@ -1,0 +1,15 @@
+#!/usr/bin/env bash
+# Installs PostgreSQL where missing, starts its cluster on 127.0.0.1:5432 and creates the
+# settlement role (allowed to create the tests' database) and the program's database.
+set -euo pipefail
+if ! command -v pg_lsclusters >/dev/null 2>&1; then
+  apt-get update && apt-get install -y postgresql
+fi
+read -r version cluster _ < <(pg_lsclusters -h | head -n 1)
+pg_ctlcluster "$version" "$cluster" start 2>/dev/null || true
+until pg_isready -h 127.0.0.1 -p 5432 -q; do sleep 1; done
+psql_postgres() { su postgres -c "psql -v ON_ERROR_STOP=1 -tAc \"$1\""; }
+[ "$(psql_postgres "SELECT 1 FROM pg_roles WHERE rolname='settlement'")" = 1 ] ||
+  psql_postgres "CREATE ROLE settlement LOGIN CREATEDB PASSWORD 'settlement'"
+[ "$(psql_postgres "SELECT 1 FROM pg_database WHERE datname='settlementrules'")" = 1 ] ||
+  psql_postgres "CREATE DATABASE settlementrules OWNER settlement"
