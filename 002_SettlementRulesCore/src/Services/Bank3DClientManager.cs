@@ -48,9 +48,12 @@ namespace SettlementRules.Core.Services
                 .Where(a => a.CorporateId == corporateId && a.ClientSecret == clientSecret && a.Name == name && a.Id != id).Take(1).SingleOrDefault();
         }
 
+        /// <summary>
+        /// The id is an int, so the session is asked with an int rather than through Get(long).
+        /// </summary>
         public Bank3DClient GetClient(int Id)
         {
-            return Get(Id);
+            return _transactionManager.Session.Get<Bank3DClient>(Id);
         }
 
         public IEnumerable<Bank3DClient> GetClients()

@@ -39,9 +39,12 @@ namespace SettlementRules.Core.Services
             return _transactionManager.Session.QueryOver<Client>().Where(a => a.Name == Name).SingleOrDefault();
         }
 
+        /// <summary>
+        /// The id is an int, so the session is asked with an int rather than through Get(long).
+        /// </summary>
         public Client GetClient(int Id)
         {
-            return Get(Id);
+            return _transactionManager.Session.Get<Client>(Id);
         }
 
         public IEnumerable<Client> GetClients()

@@ -85,9 +85,11 @@ namespace SettlementRules.Core.Services
                    ID = x.Id,
                    PercentageShare = x.PercentageShare,
                    FlatShare = x.FlatShare,
+                   ParticipantId = x.Participants.Id,
                    ParticipantName = x.Participants.Name,
                    IsPresettled = x.IsPresettled,
-                   IsActive = x.IsActive
+                   IsActive = x.IsActive,
+                   DateCreated = x.CreatedAtUtc
                 });
         }
 

@@ -59,8 +59,6 @@ nhibernateConfiguration.DataBaseIntegration(db =>
     db.Dialect<PostgreSQL83Dialect>();
     db.Driver<NpgsqlDriver>();
 });
-// RuleDetails and SettlementTransactionLog have non-virtual helper methods.
-nhibernateConfiguration.SetProperty(NHibernate.Cfg.Environment.UseProxyValidator, "false");
 nhibernateConfiguration.AddAssembly(typeof(RuleDetails).Assembly);
 NHibernateSessionManager.AddSessionFactory(sessionFactorySettings.FactoryKey, nhibernateConfiguration.BuildSessionFactory());
 
