@@ -3,7 +3,10 @@ using Microsoft.Extensions.DependencyInjection;
 using Npgsql;
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
@@ -16,9 +19,11 @@ namespace SettlementRules.Tests
     public class AppFixture : IDisposable
     {
         public WebApplicationFactory<Program> Factory { get; }
+        private readonly Process _bank3D;
 
         public AppFixture()
         {
+            _bank3D = StartBank3D();
             using (var connection = new NpgsqlConnection("Host=127.0.0.1;Port=5432;Database=postgres;Username=settlement;Password=settlement"))
             {
                 connection.Open();
@@ -60,7 +65,37 @@ namespace SettlementRules.Tests
             return await client.PostAsync(postUrl, new FormUrlEncodedContent(fields));
         }
 
-        public void Dispose() => Factory.Dispose();
+        /// <summary>
+        /// Starts the Bank3D stand-in on 127.0.0.1:5005 unless one already answers there.
+        /// </summary>
+        private static Process StartBank3D()
+        {
+            if (Answers()) return null;
+            var root = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(root.FullName, "SettlementRules.slnx"))) root = root.Parent;
+            var process = Process.Start(new ProcessStartInfo("dotnet", $"run --no-build --project {Path.Combine(root.FullName, "stubs", "Bank3D")}") { UseShellExecute = false });
+            for (var i = 0; i < 100 && !Answers(); i++) System.Threading.Thread.Sleep(200);
+            return process;
+        }
+
+        private static bool Answers()
+        {
+            try
+            {
+                using var socket = new TcpClient("127.0.0.1", 5005);
+                return true;
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+        }
+
+        public void Dispose()
+        {
+            Factory.Dispose();
+            _bank3D?.Kill(true);
+        }
     }
 
     [CollectionDefinition("app")]

@@ -1,11 +1,13 @@
 using Hangfire;
 using Hangfire.PostgreSql;
+using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Identity.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.IdentityModel.Tokens;
 using NHibernate.Cfg;
 using NHibernate.Dialect;
 using NHibernate.Driver;
@@ -19,6 +21,7 @@ using SettlementRules.Web.Middleware;
 using Sylebex.Tools.NHibernate;
 using System;
 using System.IO;
+using System.Text;
 
 // The entities keep local times in timestamp columns.
 AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
@@ -32,12 +35,21 @@ var services = builder.Services;
 services.AddSingleton<ISessionFactorySettings>(sessionFactorySettings);
 services.AddSingleton<IAPISettings>(configuration.GetSection("APISettings").Get<APISettings>());
 services.AddSingleton<IComputeRuleSettings>(configuration.GetSection("ComputeRuleSettings").Get<ComputeRuleSettings>());
-services.AddSingleton<IJwtSettings>(configuration.GetSection("JwtSettings").Get<JwtSettings>());
+var jwtSettings = configuration.GetSection("JwtSettings").Get<JwtSettings>();
+services.AddSingleton<IJwtSettings>(jwtSettings);
 
 services.AddDbContext<IdentityDbContext<UserDetails>>(options => options.UseNpgsql(connectionString));
 services.AddDefaultIdentity<UserDetails>(options => options.SignIn.RequireConfirmedAccount = false)
     .AddEntityFrameworkStores<IdentityDbContext<UserDetails>>();
-services.AddControllersWithViews();
+// The merchant API takes the JWTs it issues; the portal keeps Identity's cookie.
+services.AddAuthentication().AddJwtBearer(options => options.TokenValidationParameters = new TokenValidationParameters
+{
+    ValidateIssuer = false,
+    ValidateAudience = false,
+    IssuerSigningKey = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(jwtSettings.Key))
+});
+// The models name their JSON with Newtonsoft.Json's attributes.
+services.AddControllersWithViews().AddNewtonsoftJson();
 services.AddRazorPages();
 services.AddHttpClient();
 services.AddHangfire(config => config.UsePostgreSqlStorage(options => options.UseNpgsqlConnection(connectionString)));
@@ -75,6 +87,10 @@ using (var connection = new NpgsqlConnection(connectionString))
     using var command = new NpgsqlCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Database", "schema.sql")), connection);
     command.ExecuteNonQuery();
 }
+
+var recurringJobs = app.Services.GetRequiredService<IRecurringJobManager>();
+recurringJobs.AddOrUpdate<ICoreBank3DPaymentService>("verify-payment-status", service => service.VerifyPaymentStatus(), configuration["PaymentVerificationCron"]);
+recurringJobs.AddOrUpdate<ICoreBank3DPaymentService>("verify-old-records-payment-status", service => service.VerifyOldRecordsPaymentStatus(), configuration["PaymentVerificationCron"]);
 
 app.UseStaticFiles();
 app.UseRouting();
