@@ -3,4 +3,5 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 bash scripts/postgres.sh
-dotnet test SettlementRules.slnx
+dotnet build SettlementRules.slnx
+dotnet test SettlementRules.slnx --no-build
