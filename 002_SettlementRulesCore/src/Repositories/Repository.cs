@@ -1,4 +1,8 @@
+using NHibernate;
+using NHibernate.Criterion;
 using NHibernate.Linq;
+using NHibernate.Transform;
+using SettlementRules.Core.HelperModels;
 using SettlementRules.Core.Repositories.Contracts;
 using SettlementRules.Core.SessionManagement.Contracts;
 using System;
@@ -82,6 +86,28 @@ namespace SettlementRules.Core.Repositories
                 }
                 o.Commit();
             }
+        }
+
+        /// <summary>
+        /// Counts every row into RecordStats.RowCount. Future defers the query so it can be sent
+        /// in one round trip with other futures from the same session.
+        /// </summary>
+        public IEnumerable<RecordStats> GetAggregate()
+        {
+            return GetCriteria().SetProjection(
+                Projections.ProjectionList()
+                .Add(Projections.Count("Id"), "RowCount"))
+                .SetResultTransformer(Transformers.AliasToBean<RecordStats>())
+                .Future<RecordStats>();
+        }
+
+        /// <summary>
+        /// Starting point for the Criteria queries of the managers. Callers add paging or projections
+        /// on top.
+        /// </summary>
+        public ICriteria GetCriteria()
+        {
+            return _transaction.GetSession().CreateCriteria<T>();
         }
     }
 }

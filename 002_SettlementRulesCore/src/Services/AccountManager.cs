@@ -1,7 +1,4 @@
-using NHibernate;
-using NHibernate.Criterion;
 using NHibernate.Linq;
-using NHibernate.Transform;
 using SettlementRules.Core.HelperModels;
 using SettlementRules.Core.Models;
 using SettlementRules.Core.Repositories;
@@ -60,20 +57,6 @@ namespace SettlementRules.Core.Services
         public IEnumerable<AccountDetails> GetAccounts(int skip, int take)
         {
             return GetCriteria().SetFirstResult(skip).SetMaxResults(take).Future<AccountDetails>();
-        }
-
-        public IEnumerable<RecordStats> GetAggregate()
-        {
-            return GetCriteria().SetProjection(
-                Projections.ProjectionList()
-                .Add(Projections.Count("Id"), "RowCount"))
-                .SetResultTransformer(Transformers.AliasToBean<RecordStats>())
-                .Future<RecordStats>();
-        }
-
-        public ICriteria GetCriteria()
-        {
-            return _transactionManager.Session.CreateCriteria<AccountDetails>();
         }
 
         private static IQueryable<AccountDetailsModel> Project(IQueryable<AccountDetails> query)

@@ -1,8 +1,4 @@
-using NHibernate;
-using NHibernate.Criterion;
 using NHibernate.Linq;
-using NHibernate.Transform;
-using SettlementRules.Core.HelperModels;
 using SettlementRules.Core.Models;
 using SettlementRules.Core.Repositories;
 using SettlementRules.Core.Services.Contracts;
@@ -64,20 +60,6 @@ namespace SettlementRules.Core.Services
         public IEnumerable<Bank3DClient> GetClients(int skip, int take)
         {
             return GetCriteria().SetFirstResult(skip).SetMaxResults(take).Future<Bank3DClient>();
-        }
-
-        public IEnumerable<RecordStats> GetAggregate()
-        {
-            return GetCriteria().SetProjection(
-                Projections.ProjectionList()
-                .Add(Projections.Count("Id"), "RowCount"))
-                .SetResultTransformer(Transformers.AliasToBean<RecordStats>())
-                .Future<RecordStats>();
-        }
-
-        public ICriteria GetCriteria()
-        {
-            return _transactionManager.Session.CreateCriteria<Bank3DClient>();
         }
     }
 }

@@ -45,19 +45,6 @@ namespace SettlementRules.Core.Services
         }
 
         /// <summary>
-        /// Counts every rule into RecordStats.RowCount. Future defers the query so it can be sent
-        /// in one round trip with other futures from the same session.
-        /// </summary>
-        public IEnumerable<RecordStats> GetAggregate()
-        {
-            return GetCriteria().SetProjection(
-                Projections.ProjectionList()
-                .Add(Projections.Count("Id"), "RowCount"))
-                .SetResultTransformer(Transformers.AliasToBean<RecordStats>())
-                .Future<RecordStats>();
-        }
-
-        /// <summary>
         /// Matches on name OR code. SingleOrDefault throws if one rule has the name and another has
         /// the code.
         /// </summary>
@@ -125,15 +112,6 @@ namespace SettlementRules.Core.Services
         public IEnumerable<RuleDetails> GetRuleDetails(int skip, int take)
         {
             return GetCriteria().SetFirstResult(skip).SetMaxResults(take).Future<RuleDetails>();
-        }
-
-        /// <summary>
-        /// Starting point for the Criteria queries in this class. Callers add paging or projections
-        /// on top.
-        /// </summary>
-        public ICriteria GetCriteria()
-        {
-            return _transactionManager.Session.CreateCriteria<RuleDetails>();
         }
     }
 }
