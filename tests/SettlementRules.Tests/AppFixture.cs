@@ -32,6 +32,8 @@ namespace SettlementRules.Tests
             }
             Environment.SetEnvironmentVariable("ConnectionStrings__DefaultConnection",
                 "Host=127.0.0.1;Port=5432;Database=settlementrules_test;Username=settlement;Password=settlement");
+            // The tests run the verification jobs themselves; Hangfire's own schedule never fires here.
+            Environment.SetEnvironmentVariable("PaymentVerificationCron", Hangfire.Cron.Never());
             Factory = new WebApplicationFactory<Program>();
             Factory.CreateClient().Dispose();
         }
