@@ -5,6 +5,9 @@ set -euo pipefail
 if ! command -v pg_lsclusters >/dev/null 2>&1; then
   apt-get update && apt-get install -y postgresql
 fi
+if [ -z "$(pg_lsclusters -h)" ]; then
+  pg_createcluster "$(ls /usr/lib/postgresql | sort -V | tail -n 1)" main
+fi
 read -r version cluster _ < <(pg_lsclusters -h | head -n 1)
 pg_ctlcluster "$version" "$cluster" start 2>/dev/null || true
 until pg_isready -h 127.0.0.1 -p 5432 -q; do sleep 1; done

@@ -64,7 +64,7 @@ namespace SettlementRules.Tests
         }
 
         [Fact]
-        public async Task ClientIsCreatedWithItsCodeAndSecretAndAnEmptyNameIsRefused()
+        public async Task ClientIsCreatedWithItsCodeAndSecretEditedAndAnEmptyNameIsRefused()
         {
             var client = await _app.SignedIn();
             var name = Unique("Merchant ");
@@ -77,6 +77,10 @@ namespace SettlementRules.Tests
             list = await client.GetStringAsync($"/Client/Index?page={lastPage}");
             Assert.Contains(code, list);
             Assert.Contains(secret, list);
+
+            var id = Database.Scalar("SELECT id FROM client WHERE name = @p0", name).ToString();
+            list = await Submit(client, $"/Client/Edit/{id}", new Dictionary<string, string> { ["Id"] = id, ["Name"] = name + " Ltd" });
+            Assert.Contains($"{name} Ltd updated successfully", list);
 
             var response = await AppFixture.PostForm(client, "/Client/CreateClient", "/Client/CreateClient", new Dictionary<string, string> { ["Name"] = "" });
             Assert.Contains("Invalid client details, Kindly fill the form correctly", await response.Content.ReadAsStringAsync());
@@ -118,7 +122,7 @@ namespace SettlementRules.Tests
         }
 
         [Fact]
-        public async Task RuleGetsTwoPartiesWhoseSharesAndStateCanChange()
+        public async Task RuleIsEditedAndGetsTwoPartiesWhoseSharesAndStateCanChange()
         {
             var client = await _app.SignedIn();
             var account = await Account(client);
@@ -140,6 +144,16 @@ namespace SettlementRules.Tests
             Assert.Contains("Split " + code + " rule created successfully", rules);
             var rule = Database.Scalar("SELECT id FROM ruledetails WHERE rulecode = @p0", code).ToString();
             Assert.Equal("0 12 * * *", Database.Scalar("SELECT settlementtimecronexpression FROM ruledetails WHERE id = @p0", long.Parse(rule)));
+
+            var edited = await Submit(client, $"/SettlementRule/Edit/{rule}", new Dictionary<string, string>
+            {
+                ["ID"] = rule, ["RuleName"] = "Split " + code, ["RuleCode"] = code, ["Description"] = "sixty forty", ["SettlementTimeId"] = "3", ["SettlementMode"] = "2",
+                ["SourceAccountId"] = account, ["Bank3DClientId"] = Database.Scalar("SELECT bank3dclientid FROM ruledetails WHERE id = @p0", long.Parse(rule)).ToString(),
+                ["SettlementEngineClientId"] = Database.Scalar("SELECT clientid FROM ruledetails WHERE id = @p0", long.Parse(rule)).ToString(),
+                ["ShareTypeId"] = "1", ["SettlementShareType"] = "1", ["Deduction"] = "0"
+            });
+            Assert.Contains("Split " + code + " updated successfully", edited);
+            Assert.Equal("0 18 * * *", Database.Scalar("SELECT settlementtimecronexpression FROM ruledetails WHERE id = @p0", long.Parse(rule)));
 
             foreach (var share in new[] { "60", "40" })
             {
