@@ -12,6 +12,7 @@ using SettlementRules.Core.HelperModels;
 using SettlementRules.Core.Logger;
 using SettlementRules.Core.Logger.Contracts;
 using SettlementRules.Core.Models;
+using SettlementRules.Web.Controllers.Handlers;
 using System;
 using System.IdentityModel.Tokens.Jwt;
 using System.Linq;
@@ -214,20 +215,13 @@ namespace SettlementRules.Web.Controllers.Api
         public IActionResult Report(PaymentReportModel model)
         {
             var page = model.Page < 1 ? 1 : model.Page;
-            var from = string.IsNullOrEmpty(model.FromRange) ? DateTime.Today : DateTime.Parse(model.FromRange);
-            var end = string.IsNullOrEmpty(model.EndRange) ? DateTime.Today : DateTime.Parse(model.EndRange);
-            var report = _coreSettlementTransactionLog.GetReport(new PaymentReportSearchParams
-            {
-                FromRange = from.Date,
-                EndRange = end.Date.AddDays(1).AddMilliseconds(-1),
-                RuleCode = model.RuleCode,
-                SettlementEngineClientId = _coreClient.GetClient(ClientCode).Id,
-                SelectedPaymentStatus = (PaymentStatus)model.PaymentStatusId,
-                Skip = (page - 1) * model.PageSize,
-                Take = model.PageSize
-            });
-            report.FromRange = from.ToString("yyyy-MM-dd");
-            report.EndRange = end.ToString("yyyy-MM-dd");
+            var searchParams = ReportHandler.SearchParams(model.FromRange, model.EndRange, page, model.PageSize);
+            searchParams.RuleCode = model.RuleCode;
+            searchParams.SettlementEngineClientId = _coreClient.GetClient(ClientCode).Id;
+            searchParams.SelectedPaymentStatus = (PaymentStatus)model.PaymentStatusId;
+            var report = _coreSettlementTransactionLog.GetReport(searchParams);
+            report.FromRange = searchParams.FromRange.Value.ToString("yyyy-MM-dd");
+            report.EndRange = searchParams.EndRange.Value.ToString("yyyy-MM-dd");
             report.RuleCode = model.RuleCode;
             report.PaymentStatusId = model.PaymentStatusId;
             report.Page = page;

@@ -15,25 +15,18 @@ namespace SettlementRules.Web.Controllers.Handlers
         }
 
         /// <summary>
-        /// A missing date is today; the end date covers its whole day. Pages are 1-based.
+        /// Pages are 1-based.
         /// </summary>
         public SettlementTransactionReportVM GetPaymentSettlementReport(SettlementTransactionReportVM model)
         {
             var page = model.PageNumber < 1 ? 1 : model.PageNumber;
-            var from = string.IsNullOrEmpty(model.FromRange) ? DateTime.Today : DateTime.Parse(model.FromRange);
-            var end = string.IsNullOrEmpty(model.EndRange) ? DateTime.Today : DateTime.Parse(model.EndRange);
-            var result = _coreSettlementTransactionLog.ReportCollection(new PaymentReportSearchParams
-            {
-                FromRange = from.Date,
-                EndRange = end.Date.AddDays(1).AddMilliseconds(-1),
-                RuleCode = model.RuleCode,
-                SettlementEngineClientId = model.ClientId,
-                SelectedPaymentStatus = model.PaymentStatus,
-                Skip = (page - 1) * model.PageSize,
-                Take = model.PageSize
-            });
-            result.FromRange = from.ToString("yyyy-MM-dd");
-            result.EndRange = end.ToString("yyyy-MM-dd");
+            var searchParams = SearchParams(model.FromRange, model.EndRange, page, model.PageSize);
+            searchParams.RuleCode = model.RuleCode;
+            searchParams.SettlementEngineClientId = model.ClientId;
+            searchParams.SelectedPaymentStatus = model.PaymentStatus;
+            var result = _coreSettlementTransactionLog.ReportCollection(searchParams);
+            result.FromRange = searchParams.FromRange.Value.ToString("yyyy-MM-dd");
+            result.EndRange = searchParams.EndRange.Value.ToString("yyyy-MM-dd");
             result.RuleCode = model.RuleCode;
             result.ClientId = model.ClientId;
             result.PaymentStatus = model.PaymentStatus;
@@ -42,6 +35,23 @@ namespace SettlementRules.Web.Controllers.Handlers
             result.HasPreviousPage = page > 1;
             result.HasNextPage = (long)page * model.PageSize < result.TotalRecord;
             return result;
+        }
+
+        /// <summary>
+        /// The dates and page of a report search, for the portal and the API alike. A missing date is
+        /// today; the end date covers its whole day.
+        /// </summary>
+        public static PaymentReportSearchParams SearchParams(string fromRange, string endRange, int page, int pageSize)
+        {
+            var from = string.IsNullOrEmpty(fromRange) ? DateTime.Today : DateTime.Parse(fromRange);
+            var end = string.IsNullOrEmpty(endRange) ? DateTime.Today : DateTime.Parse(endRange);
+            return new PaymentReportSearchParams
+            {
+                FromRange = from.Date,
+                EndRange = end.Date.AddDays(1).AddMilliseconds(-1),
+                Skip = (page - 1) * pageSize,
+                Take = pageSize
+            };
         }
     }
 }
