@@ -8,9 +8,14 @@ fi
 if [ -z "$(pg_lsclusters -h)" ]; then
   pg_createcluster "$(ls /usr/lib/postgresql | sort -V | tail -n 1)" main
 fi
-read -r version cluster _ < <(pg_lsclusters -h | head -n 1)
-pg_ctlcluster "$version" "$cluster" start 2>/dev/null || true
-until pg_isready -h 127.0.0.1 -p 5432 -q; do sleep 1; done
+read -r version cluster port status _ < <(pg_lsclusters -h | head -n 1)
+if [[ $status == down* ]]; then
+  # A socket lock left by a server that was killed keeps a new one from starting.
+  rm -f "/var/run/postgresql/.s.PGSQL.$port.lock"
+  pg_ctlcluster "$version" "$cluster" start
+fi
+for _ in $(seq 60); do pg_isready -h 127.0.0.1 -p 5432 -q && break; sleep 1; done
+pg_isready -h 127.0.0.1 -p 5432
 psql_postgres() { su postgres -c "psql -v ON_ERROR_STOP=1 -tAc \"$1\""; }
 [ "$(psql_postgres "SELECT 1 FROM pg_roles WHERE rolname='settlement'")" = 1 ] ||
   psql_postgres "CREATE ROLE settlement LOGIN CREATEDB PASSWORD 'settlement'"
