@@ -28,11 +28,11 @@ object Items(JsonElement batch, Func<JsonElement, string> status) => new
 {
     Id = batch.GetProperty("Id").GetInt64(),
     BatchRef = batch.GetProperty("BatchRef").GetString(),
-    Items = batch.GetProperty("Items").EnumerateArray().Select((item, index) => new
+    Items = batch.GetProperty("Items").EnumerateArray().Select((item, index) => (item, index, code: status(item))).Select(x => new
     {
-        ItemRef = item.GetProperty("ItemRef").GetString(),
-        Id = batch.GetProperty("Id").GetInt64() * 1000 + index,
-        Status = new { Code = status(item), Description = status(item).ToLowerInvariant() }
+        ItemRef = x.item.GetProperty("ItemRef").GetString(),
+        Id = batch.GetProperty("Id").GetInt64() * 1000 + x.index,
+        Status = new { Code = x.code, Description = x.code.ToLowerInvariant() }
     })
 };
 

@@ -30,8 +30,7 @@ namespace SettlementRules.Tests
                 new NpgsqlCommand("DROP DATABASE IF EXISTS settlementrules_test WITH (FORCE)", connection).ExecuteNonQuery();
                 new NpgsqlCommand("CREATE DATABASE settlementrules_test", connection).ExecuteNonQuery();
             }
-            Environment.SetEnvironmentVariable("ConnectionStrings__DefaultConnection",
-                "Host=127.0.0.1;Port=5432;Database=settlementrules_test;Username=settlement;Password=settlement");
+            Environment.SetEnvironmentVariable("ConnectionStrings__DefaultConnection", Database.ConnectionString);
             // The tests run the verification jobs themselves; Hangfire's own schedule never fires here.
             Environment.SetEnvironmentVariable("PaymentVerificationCron", Hangfire.Cron.Never());
             Factory = new WebApplicationFactory<Program>();

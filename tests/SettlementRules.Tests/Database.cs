@@ -7,6 +7,8 @@ namespace SettlementRules.Tests
     /// </summary>
     public static class Database
     {
+        public const string ConnectionString = "Host=127.0.0.1;Port=5432;Database=settlementrules_test;Username=settlement;Password=settlement";
+
         public static long Count(string table) => (long)Scalar($"SELECT count(*) FROM {table}");
 
         /// <summary>
@@ -14,7 +16,7 @@ namespace SettlementRules.Tests
         /// </summary>
         public static object Scalar(string sql, params object[] values)
         {
-            using var connection = new NpgsqlConnection("Host=127.0.0.1;Port=5432;Database=settlementrules_test;Username=settlement;Password=settlement");
+            using var connection = new NpgsqlConnection(ConnectionString);
             connection.Open();
             using var command = new NpgsqlCommand(sql, connection);
             for (var i = 0; i < values.Length; i++)

@@ -141,6 +141,7 @@ namespace SettlementRules.Web.Controllers.Api
             await _coreRule.LogAsync(settlementLog);
 
             var batchRef = Guid.NewGuid().ToString("N");
+            string ItemRef(long rulePartyId) => $"{batchRef}-{rulePartyId}";
             var request = new SettlementRequestModel
             {
                 BatchReference = batchRef,
@@ -156,7 +157,7 @@ namespace SettlementRules.Web.Controllers.Api
                 {
                     ParticipantName = p.Participantname,
                     ParticipantReference = p.ParticipantId.ToString(),
-                    Reference = $"{batchRef}-{p.RulePartyId}",
+                    Reference = ItemRef(p.RulePartyId),
                     Amount = p.Amount,
                     Narration = model.Narration,
                     AccountNumber = p.Accountnumber,
@@ -180,7 +181,7 @@ namespace SettlementRules.Web.Controllers.Api
             var client = _coreClient.GetClient(clientCode);
             await _coreSettlementTransactionLog.CreateTransactionLogAsync(computed.RuleParties.Select(p =>
             {
-                var itemRef = $"{batchRef}-{p.RulePartyId}";
+                var itemRef = ItemRef(p.RulePartyId);
                 var item = response?.Parties.FirstOrDefault(x => x.Reference == itemRef);
                 return new SettlementTransactionLog
                 {
