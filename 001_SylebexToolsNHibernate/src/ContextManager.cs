@@ -28,9 +28,9 @@ namespace Sylebex.Tools.NHibernate
 
         static Type httpContext
         {
-            // Type.GetType with a bare name finds the type only if it is already loadable by that
-            // name, so no web assembly reference is needed; null means no web support.
-            get { return Type.GetType("System.Web.HttpContext"); }
+            // The assembly-qualified name loads System.Web where it is installed, so no web assembly
+            // reference is needed; null means no web support.
+            get { return Type.GetType("System.Web.HttpContext, System.Web, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a"); }
         }
 
         static Type callContext

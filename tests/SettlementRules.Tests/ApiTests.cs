@@ -30,7 +30,8 @@ namespace SettlementRules.Tests
         private static string AccountNumber() => Random.Shared.NextInt64(1000000000, 9999999999).ToString();
 
         /// <summary>
-        /// A client with a Bulk rule of the given share type and parties (percentage, flat, presettled).
+        /// A client with a Bulk rule of the given share type and parties (percentage, flat, presettled); its
+        /// deduction is the sum of the flat shares.
         /// </summary>
         private (Client client, string ruleCode) Rule(int shareType, params (decimal percentage, decimal flat, bool presettled)[] parties)
         {
@@ -42,7 +43,7 @@ namespace SettlementRules.Tests
 
             var client = services.GetRequiredService<ICoreClient>().CreateClient(new Client { Name = "Merchant " + unique });
             var gateway = services.GetRequiredService<ICoreBank3DClient>().CreateClient(new Bank3DClient { Name = "Gateway " + unique, ClientId = 77, ClientSecret = "secret", CorporateId = 88, PaymentType = "VENDOR" });
-            var rule = new RuleDetails { RuleName = "Rule " + unique, RuleCode = unique, AccountDetails = Account(), SettlementModeId = 1, SettlementShareTypeId = shareType, SettlementTimeId = 1, Client = client, Bank3DClient = gateway };
+            var rule = new RuleDetails { RuleName = "Rule " + unique, RuleCode = unique, AccountDetails = Account(), SettlementModeId = 1, SettlementShareTypeId = shareType, SettlementTimeId = 1, Client = client, Bank3DClient = gateway, FlatShareDeduction = parties.Sum(p => p.flat) };
             services.GetRequiredService<ICoreRuleDetail>().CreateRuleDetails(rule);
             foreach (var party in parties)
             {
@@ -65,12 +66,12 @@ namespace SettlementRules.Tests
             return http;
         }
 
-        private static async Task<JsonElement> Settle(HttpClient http, string ruleCode, decimal amount, string reference = null, string path = "/api/settle", int transactions = 0)
+        private static async Task<JsonElement> Settle(HttpClient http, string ruleCode, decimal amount, string reference = null, string path = "/api/settle", int transactions = 0, DateTime? date = null)
         {
             var response = await http.PostAsJsonAsync(path, new
             {
                 RuleCode = ruleCode, Amount = amount, ReferenceNumber = reference ?? Guid.NewGuid().ToString("N"), Narration = "settlement",
-                SettlementDate = DateTime.Now.AddMinutes(5).ToString("s"), NumberofTransactions = transactions
+                SettlementDate = (date ?? DateTime.Now.AddMinutes(5)).ToString("s"), NumberofTransactions = transactions
             });
             return await response.Content.ReadFromJsonAsync<JsonElement>();
         }
@@ -111,6 +112,14 @@ namespace SettlementRules.Tests
             Assert.Equal(2, providerRequest.GetProperty("Items").GetArrayLength());
             Assert.Equal("PENDING", Status(reference, true));
             Assert.Equal("PENDING", Status(reference, false));
+
+            var (flatMerchant, flat) = Rule(2, (0, 1.25m, false), (0, 0, false));
+            answer = await Settle(await Merchant(flatMerchant), flat, 1000, transactions: 10);
+            Assert.Equal(new[] { 12.5m, 987.5m }, new[] { 0, 1 }.Select(i => answer.GetProperty("responseObject")[i].GetProperty("amount").GetDecimal()));
+
+            var (hybridMerchant, hybrid) = Rule(3, (0, 2, false), (60, 0, false), (40, 0, false));
+            answer = await Settle(await Merchant(hybridMerchant), hybrid, 1000, transactions: 50, date: DateTime.Now);
+            Assert.Equal(new[] { 100m, 540m, 360m }, new[] { 0, 1, 2 }.Select(i => answer.GetProperty("responseObject")[i].GetProperty("amount").GetDecimal()));
         }
 
         [Fact]
@@ -139,6 +148,9 @@ namespace SettlementRules.Tests
             Assert.Equal(new[] { 50m, 950m }, new[] { 0, 1 }.Select(i => answer.GetProperty("responseObject")[i].GetProperty("amount").GetDecimal()));
             var providerRequest = JsonDocument.Parse((string)Database.Scalar("SELECT providerrequest FROM settlementlog WHERE merchantref = @p0", reference)).RootElement;
             Assert.Equal(2001, providerRequest.GetProperty("CorporateID").GetInt64());
+
+            var (other, _) = Rule(1);
+            Assert.Equal("EC007", (await Settle(await Merchant(other), rule, 1000, path: "/api/settle/transactions", transactions: 10)).GetProperty("errorCode").GetString());
         }
 
         [Fact]

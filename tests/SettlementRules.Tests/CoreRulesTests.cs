@@ -73,6 +73,7 @@ namespace SettlementRules.Tests
             rules.CreateRuleDetails(rule);
             Assert.Throws<RuleDetailsAlreadyExistException>(() => rules.CreateRuleDetails(new RuleDetails { RuleName = rule.RuleName, RuleCode = rule.RuleCode, AccountDetails = account }));
             Assert.Equal("Every hour", rules.GetRuleDetail(rule.Id).SettlementTime);
+            Assert.Contains(rules.GetRuleDetails(1, (int)Database.Count("ruledetails")).rules, r => r.ID == rule.Id && r.SettlementEngineClientName == null);
         }
     }
 }

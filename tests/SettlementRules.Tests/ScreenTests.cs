@@ -171,6 +171,11 @@ namespace SettlementRules.Tests
                 ["PercentageShare"] = "150", ["FlatShare"] = "0"
             });
             Assert.Contains("a percentage cannot exceed 100", await edit.Content.ReadAsStringAsync());
+            edit = await AppFixture.PostForm(client, $"/SettlementRule/EditRuleParty/{party}", $"/SettlementRule/EditRuleParty/{party}", new Dictionary<string, string>
+            {
+                ["ID"] = "0", ["RuleDetailId"] = rule, ["ParticipantId"] = "0", ["PercentageShare"] = "50", ["FlatShare"] = "0"
+            });
+            Assert.Contains($">Split {code} | {code}</option>", await edit.Content.ReadAsStringAsync());
             await Submit(client, $"/SettlementRule/EditRuleParty/{party}", new Dictionary<string, string>
             {
                 ["ID"] = party, ["RuleDetailId"] = rule, ["ParticipantId"] = Database.Scalar("SELECT participantsid FROM ruleparties WHERE id = @p0", long.Parse(party)).ToString(),
@@ -178,12 +183,11 @@ namespace SettlementRules.Tests
             });
             Assert.Equal(55m, Database.Scalar("SELECT percentageshare FROM ruleparties WHERE id = @p0", long.Parse(party)));
 
-            var toggle = await client.GetAsync($"/SettlementRule/EnableDisableParticipant/{party}");
-            var page = await client.GetStringAsync(toggle.Headers.Location);
+            Assert.Equal(HttpStatusCode.MethodNotAllowed, (await client.GetAsync($"/SettlementRule/EnableDisableParticipant/{party}")).StatusCode);
+            var page = await Submit(client, $"/SettlementRule/Participants/{rule}", new Dictionary<string, string>(), $"/SettlementRule/EnableDisableParticipant/{party}");
             Assert.Contains("disabled successfully", page);
-            Assert.Contains(">Enable</a>", page);
-            toggle = await client.GetAsync($"/SettlementRule/EnableDisableParticipant/{party}");
-            Assert.Contains("enabled successfully", await client.GetStringAsync(toggle.Headers.Location));
+            Assert.Contains(">Enable</button>", page);
+            Assert.Contains("enabled successfully", await Submit(client, $"/SettlementRule/Participants/{rule}", new Dictionary<string, string>(), $"/SettlementRule/EnableDisableParticipant/{party}"));
             Assert.Equal(true, Database.Scalar("SELECT isactive FROM ruleparties WHERE id = @p0", long.Parse(party)));
         }
 

@@ -82,7 +82,7 @@ namespace SettlementRules.Core.CoreServices
             account.AccountName = model.AccountName;
             account.AccountNumber = model.AccountNumber;
             account.Banks = new Banks { Id = model.BankId };
-            account.UpdatedAtUtc = DateTime.Now;
+            account.UpdatedAtUtc = DateTime.UtcNow;
             _accountManager.Update(account);
             log.Warn($"New account details::: {JsonConvert.SerializeObject(new { account.Id, account.AccountName, account.AccountNumber })}");
             return true;

@@ -57,6 +57,10 @@ namespace SettlementRules.Core.CoreServices
         public Bank3DClientModel GetClient(int id)
         {
             Bank3DClient result = _bank3DClientManager.GetClient(id);
+            if (result == null)
+            {
+                throw new NoRecordFoundException("Client information not found");
+            }
             return new Bank3DClientModel() {
                 Id = result.Id,
                 Name = result.Name,
@@ -132,6 +136,10 @@ namespace SettlementRules.Core.CoreServices
                 }
 
                 var result = _bank3DClientManager.GetClient(model.Id);
+                if (result == null)
+                {
+                    throw new NoRecordFoundException("Client information not found");
+                }
                 // The old snapshot is logged before the assignments below overwrite the same
                 // loaded object.
                 log.Warn("Old client details::: " + ToLogString(result));

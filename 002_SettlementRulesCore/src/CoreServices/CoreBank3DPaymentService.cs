@@ -263,8 +263,8 @@ namespace SettlementRules.Core.CoreServices
                         .SingleOrDefault()
                         .Amount;
 
-                    log.UpdatedAtUtc = DateTime.Now;
-                    log.CreatedAtUtc = DateTime.Now;
+                    log.UpdatedAtUtc = DateTime.UtcNow;
+                    log.CreatedAtUtc = DateTime.UtcNow;
                     log.BatchRef = providerRequest.BatchReference;
                     log.Client = new Client { Id = ruleDetail.SettlementEngineClientId };
                     log.RuleCode = computeRuleRequest.RuleCode;
@@ -412,7 +412,7 @@ namespace SettlementRules.Core.CoreServices
                 //update settlement log
                 var item = _settlementLogManager.GetSettlementLog(logId);
                 item.RequeryStatusId = (int)requeryStatus;
-                item.UpdatedAtUtc = DateTime.Now;
+                item.UpdatedAtUtc = DateTime.UtcNow;
                 _settlementLogManager.Update(item);
                 log.Info($"Settlement log updated for Id {logId} saved successfully.");
             });

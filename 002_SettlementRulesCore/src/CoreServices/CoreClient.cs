@@ -117,6 +117,10 @@ namespace SettlementRules.Core.CoreServices {
         public ClientDetailsModel GetClient(int id)
         {
             var result = _clientManager.GetClient(id);
+            if (result == null)
+            {
+                throw new NoRecordFoundException("Client information not found");
+            }
             // Only Id and Name are returned; code and secret are not exposed here.
             return new ClientDetailsModel { Id = result.Id, Name = result.Name };
         }
@@ -133,6 +137,10 @@ namespace SettlementRules.Core.CoreServices {
                 }
 
                 var oldResult = _clientManager.GetClient(model.Id);
+                if (oldResult == null)
+                {
+                    throw new NoRecordFoundException("Client information not found");
+                }
                 // Old and new values are logged at warn level as an audit trail; the secret key is
                 // left out of both entries.
                 log.Warn($"Old client details::: {JsonConvert.SerializeObject(new { oldResult.Id, oldResult.Name, oldResult.Code })}");
@@ -153,8 +161,7 @@ namespace SettlementRules.Core.CoreServices {
             var result = _clientManager.GetClientDetails(clientCode);
             if (result == null)
             {
-                // Unlike GetClient(int), an unknown code raises NoRecordFoundException rather than
-                // failing on null.
+                // As in GetClient(int), an unknown code raises NoRecordFoundException.
                 throw new NoRecordFoundException("Client information not found");
             }
             return new ClientDetailsModel { Id = result.Id, Name = result.Name };

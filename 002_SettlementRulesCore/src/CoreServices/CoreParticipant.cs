@@ -106,8 +106,7 @@ namespace SettlementRules.Core.CoreServices
                 };
                 oldResult.Description = model.Description;
                 oldResult.Name = model.Name;
-                // Local time, unlike the UTC the field name suggests.
-                oldResult.UpdatedAtUtc = DateTime.Now;
+                oldResult.UpdatedAtUtc = DateTime.UtcNow;
                 _participantManager.Update(oldResult);
                 log.Warn($"New participant details::: {JsonConvert.SerializeObject(oldResult)}");
 

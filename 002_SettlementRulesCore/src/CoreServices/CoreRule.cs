@@ -103,9 +103,9 @@ namespace SettlementRules.Core.CoreServices
 
         /// <summary>
         /// Splits by transaction count using the configured deduction per transaction, not the
-        /// rule's own deduction, and does not check client ownership.
+        /// rule's own deduction. The rule must belong to the calling client code.
         /// </summary>
-        public ComputeRuleResponseModel ComputeRuleWithTransactionNumbers(ComputeRuleRequestModel model)
+        public ComputeRuleResponseModel ComputeRuleWithTransactionNumbers(ComputeRuleRequestModel model,string clientCode)
         {
             ComputeRuleResponseModel ruleModel = null;
             try
@@ -114,6 +114,10 @@ namespace SettlementRules.Core.CoreServices
                 if (ruleDetails == null)
                 {
                     throw new NoRecordFoundException("Rule Code does not exist");
+                }
+                if (ruleDetails.SettlementEngineClientCode != clientCode)
+                {
+                    throw new ClientDetailsMismatchException("Client code mismatch");
                 }
                 var parties = _rulePartiesManager.GetRuleParties(ruleDetails.ID, true);
                 // This checks only for null; an empty party list gets through and then fails the
@@ -132,9 +136,8 @@ namespace SettlementRules.Core.CoreServices
                     {
                         throw new Exception("DateTime has passed, only current date time and future date is allowed");
                     }
-                    // The Z suffix is literal text; the time is formatted as parsed, not converted
-                    // to UTC.
-                    settlementTime = dateAsString.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+                    // The time is converted to UTC to match the Z suffix.
+                    settlementTime = dateAsString.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
                 }
                 else
                 {
@@ -155,12 +158,12 @@ namespace SettlementRules.Core.CoreServices
                 foreach (var party in parties)
                 {
 
-                    // Flat parties get count times share, rounded to a whole unit. Any other party
+                    // Flat parties get count times share, rounded to 4 decimal places. Any other party
                     // gets the remainder, e.g. amount 1000, 10 transactions, deduction 5: that
                     // party gets 1000 - 50 = 950.
                     if (party.FlatShare > 0.0M)
                     {
-                        val = Math.Round((decimal)model.NumberofTransactions * party.FlatShare);
+                        val = Math.Round((decimal)model.NumberofTransactions * party.FlatShare,4);
                     }
                     else
                     {
@@ -196,8 +199,7 @@ namespace SettlementRules.Core.CoreServices
 
 
         /// <summary>
-        /// Each party gets its percentage of the amount plus any flat share. No settlement-date
-        /// check is made here, unlike the other modes.
+        /// Each party gets its percentage of the amount plus any flat share.
         /// </summary>
         private ComputeRuleResponseModel ComputeRulePercentage(RuleDetailsModel ruleDetail, IEnumerable<RuleComputationModel> parties, 
             ComputeRuleRequestModel model)
@@ -208,7 +210,12 @@ namespace SettlementRules.Core.CoreServices
                 string settlementTime = string.Empty;
                 if (!string.IsNullOrEmpty(model.SettlementDate))
                 {
-                    settlementTime = Convert.ToDateTime(model.SettlementDate).ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+                    var dateAsString = Convert.ToDateTime(model.SettlementDate);
+                    if (dateAsString < DateTime.Now.AddMinutes(-1))
+                    {
+                        throw new Exception("DateTime has passed, only current date time and future date is allowed");
+                    }
+                    settlementTime = dateAsString.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
                 }
                 else
                 {
@@ -284,7 +291,7 @@ namespace SettlementRules.Core.CoreServices
                     {
                         throw new Exception("DateTime has passed, only current date time and future date is allowed");
                     }
-                    settlementTime = dateAsString.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+                    settlementTime = dateAsString.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
                 }
                 else
                 {
@@ -311,9 +318,8 @@ namespace SettlementRules.Core.CoreServices
                     decimal val = 0.0M;
                     if (party.FlatShare > 0.0M)
                     {
-                        // Rounded to a whole unit, whereas the remainder below keeps 4 decimal
-                        // places.
-                        val = Math.Round((decimal)model.NumberofTransactions * party.FlatShare);
+                        // Rounded to 4 decimal places, as the remainder below.
+                        val = Math.Round((decimal)model.NumberofTransactions * party.FlatShare,4);
                     }
                     else
                     { 
@@ -357,12 +363,11 @@ namespace SettlementRules.Core.CoreServices
                 if (!string.IsNullOrEmpty(model.SettlementDate))
                 {
                     var dateAsString = Convert.ToDateTime(model.SettlementDate);
-                    // No grace period here; even a time a few seconds in the past is rejected.
-                    if (dateAsString < DateTime.Now)
+                    if (dateAsString < DateTime.Now.AddMinutes(-1))
                     {
                         throw new Exception("DateTime has passed, only current date time and future date is allowed");
                     }
-                    settlementTime = dateAsString.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+                    settlementTime = dateAsString.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
                 }
                 else
                 {

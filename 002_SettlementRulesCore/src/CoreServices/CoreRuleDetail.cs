@@ -97,8 +97,8 @@ namespace SettlementRules.Core.CoreServices
         public RuleDetailsVM GetRuleDetails(int page, int take)
         {
             int skip = page < 2 ? 0 : ((take * page) - take);
-            // The projection is lazy, so the rules run when the result is enumerated; a null
-            // Client, Bank3DClient or Banks then throws.
+            // The projection is lazy, so the rules run when the result is enumerated; a missing
+            // Client or Bank3DClient gives no name.
             var result = new RuleDetailsVM
             {
                 rules = _ruleDetailsManager.GetRuleDetails(skip, take).Select(x =>
@@ -114,8 +114,8 @@ namespace SettlementRules.Core.CoreServices
                     SettlementShareType = (SettlementShareType)x.SettlementShareTypeId,
                     Deduction = x.FlatShareDeduction,
                     BankCode = x.AccountDetails.Banks.Code,
-                    SettlementEngineClientName = x.Client.Name,
-                    Bank3DClientName = x.Bank3DClient.Name,
+                    SettlementEngineClientName = x.Client == null ? null : x.Client.Name,
+                    Bank3DClientName = x.Bank3DClient == null ? null : x.Bank3DClient.Name,
                     DateCreated = x.CreatedAtUtc
                 })
             };
@@ -182,7 +182,7 @@ namespace SettlementRules.Core.CoreServices
                 details.Client = new Client() { Id = model.SettlementEngineClientId };
                 details.FlatShareDeduction = model.Deduction;
                 details.SettlementShareTypeId = model.ShareTypeId;
-                details.UpdatedAtUtc = DateTime.Now;
+                details.UpdatedAtUtc = DateTime.UtcNow;
 
                 _ruleDetailsManager.Update(details);
 

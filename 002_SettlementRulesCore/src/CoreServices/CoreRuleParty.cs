@@ -79,6 +79,10 @@ namespace SettlementRules.Core.CoreServices
             try
             {
                 var party = _rulePartiesManager.Get(model.ID);
+                if ((party.Participants.Id != model.ParticipantId || party.RuleDetails.Id != model.RuleDetailId) && _rulePartiesManager.Exists(model.RuleDetailId, model.ParticipantId))
+                {
+                    throw new RulePartiesAlreadyExistException($"This Participant already exist for the selected rule");
+                }
 
                 log.Warn($"Old rule party details::: {JsonConvert.SerializeObject(party)}.");
 
@@ -86,7 +90,7 @@ namespace SettlementRules.Core.CoreServices
                 party.FlatShare = model.FlatShare;
                 party.PercentageShare = model.PercentageShare;
                 party.RuleDetails = new RuleDetails { Id = model.RuleDetailId };
-                party.UpdatedAtUtc = DateTime.Now;
+                party.UpdatedAtUtc = DateTime.UtcNow;
 
                 _rulePartiesManager.Update(party);
                 log.Warn($"New rule party details::: {JsonConvert.SerializeObject(party)}");
@@ -109,7 +113,7 @@ namespace SettlementRules.Core.CoreServices
                 var party = _rulePartiesManager.Get(rulePartyId);
 
                 party.IsActive = !party.IsActive;
-                party.UpdatedAtUtc = DateTime.Now;
+                party.UpdatedAtUtc = DateTime.UtcNow;
 
                 _rulePartiesManager.Update(party);
 

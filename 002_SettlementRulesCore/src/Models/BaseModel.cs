@@ -17,7 +17,7 @@ namespace SettlementRules.Core.Models
                 // An unset value is stamped on first read, so an entity never reports MinValue.
                 if (_createdUtc == DateTime.MinValue)
                 {
-                    _createdUtc = DateTime.Now.ToLocalTime();
+                    _createdUtc = DateTime.UtcNow;
                 }
                 return _createdUtc;
             }
@@ -40,7 +40,7 @@ namespace SettlementRules.Core.Models
                 // never returns null.
                 if (!_updatedAtUtc.HasValue)
                 {
-                    _updatedAtUtc = DateTime.Now.ToLocalTime();
+                    _updatedAtUtc = DateTime.UtcNow;
                 }
                 return _updatedAtUtc;
             }

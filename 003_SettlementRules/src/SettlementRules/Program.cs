@@ -23,7 +23,7 @@ using System;
 using System.IO;
 using System.Text;
 
-// The entities keep local times in timestamp columns.
+// The entities keep UTC times in timestamp columns, which the legacy behaviour writes as they are.
 AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
 
 var builder = WebApplication.CreateBuilder(args);

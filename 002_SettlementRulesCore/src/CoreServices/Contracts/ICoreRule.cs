@@ -11,7 +11,7 @@ namespace SettlementRules.Core.CoreServices.Contracts
     public interface ICoreRule
     {
         Task<ComputeRuleResponseModel> ComputeRuleAsync(ComputeRuleRequestModel model, string clientCode);
-        ComputeRuleResponseModel ComputeRuleWithTransactionNumbers(ComputeRuleRequestModel model);
+        ComputeRuleResponseModel ComputeRuleWithTransactionNumbers(ComputeRuleRequestModel model, string clientCode);
         Task<bool> UpdateLogAsync(SettlementLog log);
         Task<bool> LogAsync(SettlementLog log);
         SettlementLog GetSettlementLog(long id);

@@ -48,6 +48,8 @@ namespace SetttlementRules.Web.Controllers
             RuleDetailsVM viewModel = _ruleRequestHandler.GetRules(page, dataPickSize);
             if (TempData.ContainsKey("Message"))
                 ViewBag.Message = TempData["Message"].ToString();
+            if (TempData.ContainsKey("Error"))
+                ViewBag.Error = TempData["Error"].ToString();
             return View(viewModel);
         }
 
@@ -113,7 +115,7 @@ namespace SetttlementRules.Web.Controllers
             catch (Exception ex)
             {
                 this.BindAccountViewBag();
-                ViewBag.Error = $"Error!! getting rule";
+                TempData["Error"] = $"Error!! getting rule";
                 log.Error($"Error getting rule", ex);
             }
             return RedirectToAction("Index");
@@ -163,7 +165,7 @@ namespace SetttlementRules.Web.Controllers
             catch (Exception ex)
             {
                 this.BindRuleViewBag();
-                ViewBag.Error = $"Error!! getting rule party details. Id {Id}";
+                TempData["Error"] = $"Error!! getting rule party details. Id {Id}";
                 log.Error("Error getting rule party details.", ex);
             }
             return RedirectToAction("Index");
@@ -197,7 +199,7 @@ namespace SetttlementRules.Web.Controllers
             }
             catch (Exception ex)
             {
-                this.BindAccountViewBag();
+                this.BindRuleViewBag();
                 ViewBag.Error = "Error!! " + ex.Message;
                 log.Error("Error updating rule party", ex);
             }
@@ -265,6 +267,8 @@ namespace SetttlementRules.Web.Controllers
             return View();
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public IActionResult EnableDisableParticipant([FromRoute] int Id)
         {
             try
@@ -277,7 +281,7 @@ namespace SetttlementRules.Web.Controllers
             catch (Exception ex)
             {
                 this.BindRuleViewBag();
-                ViewBag.Error = $"Error!! editing rule party";
+                TempData["Error"] = $"Error!! editing rule party";
                 log.Error("Error editing rule party.", ex);
             }
             return RedirectToAction("Index");

@@ -93,7 +93,7 @@ namespace SettlementRules.Web.Controllers.Api
         [HttpPost("settle/transactions")]
         public Task<IActionResult> SettleByTransactions(ComputeRuleRequestModel model)
         {
-            return Settle(model, () => Task.FromResult(_coreRule.ComputeRuleWithTransactionNumbers(model)),
+            return Settle(model, () => Task.FromResult(_coreRule.ComputeRuleWithTransactionNumbers(model, ClientCode)),
                 (request, computed) => _paymentService.Payment(request), _apiSettings.CorporateId);
         }
 

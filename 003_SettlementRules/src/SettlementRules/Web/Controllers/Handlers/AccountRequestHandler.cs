@@ -47,8 +47,8 @@ namespace SettlementRules.Web.Controllers.Handlers
                     AccountName = model.AccountName,
                     AccountNumber = model.AccountNumber,
                     Banks = new Banks { Id = model.BankId },
-                    CreatedAtUtc = DateTime.Now,
-                    UpdatedAtUtc = DateTime.Now
+                    CreatedAtUtc = DateTime.UtcNow,
+                    UpdatedAtUtc = DateTime.UtcNow
                 };
 
                 log.Info("about to create account");

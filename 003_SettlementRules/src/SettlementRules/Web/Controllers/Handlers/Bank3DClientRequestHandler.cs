@@ -41,8 +41,8 @@ namespace SettlementRules.Web.Controllers.Handlers
                     ClientSecret = model.ClientSecret.Trim(),
                     PaymentType = model.PaymentType.Trim().ToUpper(),
                     ClientId = model.ClientId,
-                    CreatedAtUtc = DateTime.Now,
-                    UpdatedAtUtc = DateTime.Now
+                    CreatedAtUtc = DateTime.UtcNow,
+                    UpdatedAtUtc = DateTime.UtcNow
                 };
 
                 log.Info("about to create client");

@@ -29,8 +29,8 @@ namespace SettlementRules.Web.Controllers.Handlers
             var client = _coreClient.CreateClient(new Client
             {
                 Name = model.Name.Trim(),
-                CreatedAtUtc = DateTime.Now,
-                UpdatedAtUtc = DateTime.Now
+                CreatedAtUtc = DateTime.UtcNow,
+                UpdatedAtUtc = DateTime.UtcNow
             });
             model.Code = client.Code;
             return model;

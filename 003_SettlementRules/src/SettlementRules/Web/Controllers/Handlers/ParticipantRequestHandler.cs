@@ -28,8 +28,8 @@ namespace SettlementRules.Web.Controllers.Handlers
                 Name = model.Name,
                 Description = model.Description,
                 AccountDetails = new AccountDetails { Id = model.AccountDetailId },
-                CreatedAtUtc = DateTime.Now,
-                UpdatedAtUtc = DateTime.Now
+                CreatedAtUtc = DateTime.UtcNow,
+                UpdatedAtUtc = DateTime.UtcNow
             });
             return model;
         }

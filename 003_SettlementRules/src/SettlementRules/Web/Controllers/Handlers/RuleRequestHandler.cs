@@ -38,8 +38,8 @@ namespace SettlementRules.Web.Controllers.Handlers
                 Client = new Client { Id = rule.SettlementEngineClientId },
                 Bank3DClient = new Bank3DClient { Id = rule.Bank3DClientId },
                 FlatShareDeduction = rule.Deduction,
-                CreatedAtUtc = DateTime.Now,
-                UpdatedAtUtc = DateTime.Now
+                CreatedAtUtc = DateTime.UtcNow,
+                UpdatedAtUtc = DateTime.UtcNow
             });
             return rule;
         }
@@ -58,8 +58,8 @@ namespace SettlementRules.Web.Controllers.Handlers
                 FlatShare = model.FlatShare,
                 IsPresettled = model.IsPresettled,
                 IsActive = true,
-                CreatedAtUtc = DateTime.Now,
-                UpdatedAtUtc = DateTime.Now
+                CreatedAtUtc = DateTime.UtcNow,
+                UpdatedAtUtc = DateTime.UtcNow
             });
             return model;
         }
