@@ -76,6 +76,9 @@ namespace SettlementRules.Tests
             return await response.Content.ReadFromJsonAsync<JsonElement>();
         }
 
+        private static decimal[] Amounts(JsonElement answer) =>
+            answer.GetProperty("responseObject").EnumerateArray().Select(party => party.GetProperty("amount").GetDecimal()).ToArray();
+
         private static string Status(string reference, bool presettled) =>
             (string)Database.Scalar("SELECT string_agg(DISTINCT statuscode, ',') FROM settlementtransactionlog WHERE merchantref = @p0 AND ispresettled = @p1", reference, presettled);
 
@@ -105,7 +108,7 @@ namespace SettlementRules.Tests
             var answer = await Settle(await Merchant(merchant), rule, 1000, reference);
 
             Assert.Equal("EC000", answer.GetProperty("errorCode").GetString());
-            Assert.Equal(new[] { 100m, 500m, 400m }, new[] { 0, 1, 2 }.Select(i => answer.GetProperty("responseObject")[i].GetProperty("amount").GetDecimal()));
+            Assert.Equal(new[] { 100m, 500m, 400m }, Amounts(answer));
             Assert.Equal(1, Database.Scalar("SELECT requerystatusid FROM settlementlog WHERE merchantref = @p0", reference));
             var providerRequest = JsonDocument.Parse((string)Database.Scalar("SELECT providerrequest FROM settlementlog WHERE merchantref = @p0", reference)).RootElement;
             Assert.Equal("BATCH", providerRequest.GetProperty("DebitMode").GetString());
@@ -115,11 +118,11 @@ namespace SettlementRules.Tests
 
             var (flatMerchant, flat) = Rule(2, (0, 1.25m, false), (0, 0, false));
             answer = await Settle(await Merchant(flatMerchant), flat, 1000, transactions: 10);
-            Assert.Equal(new[] { 12.5m, 987.5m }, new[] { 0, 1 }.Select(i => answer.GetProperty("responseObject")[i].GetProperty("amount").GetDecimal()));
+            Assert.Equal(new[] { 12.5m, 987.5m }, Amounts(answer));
 
             var (hybridMerchant, hybrid) = Rule(3, (0, 2, false), (60, 0, false), (40, 0, false));
             answer = await Settle(await Merchant(hybridMerchant), hybrid, 1000, transactions: 50, date: DateTime.Now);
-            Assert.Equal(new[] { 100m, 540m, 360m }, new[] { 0, 1, 2 }.Select(i => answer.GetProperty("responseObject")[i].GetProperty("amount").GetDecimal()));
+            Assert.Equal(new[] { 100m, 540m, 360m }, Amounts(answer));
         }
 
         [Fact]
@@ -145,7 +148,7 @@ namespace SettlementRules.Tests
             var answer = await Settle(await Merchant(merchant), rule, 1000, reference, "/api/settle/transactions", 10);
 
             Assert.Equal("EC000", answer.GetProperty("errorCode").GetString());
-            Assert.Equal(new[] { 50m, 950m }, new[] { 0, 1 }.Select(i => answer.GetProperty("responseObject")[i].GetProperty("amount").GetDecimal()));
+            Assert.Equal(new[] { 50m, 950m }, Amounts(answer));
             var providerRequest = JsonDocument.Parse((string)Database.Scalar("SELECT providerrequest FROM settlementlog WHERE merchantref = @p0", reference)).RootElement;
             Assert.Equal(2001, providerRequest.GetProperty("CorporateID").GetInt64());
 
