@@ -6,4 +6,4 @@ bash scripts/postgres.sh
 dotnet build SettlementRules.slnx
 dotnet run --no-build --project stubs/Bank3D &
 trap 'kill $! 2>/dev/null' EXIT
-ASPNETCORE_ENVIRONMENT=Development dotnet run --no-build --project 003_SettlementRules/src/SettlementRules
+ASPNETCORE_ENVIRONMENT=Development dotnet run --no-build --project src/SettlementRules
