@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;
-
-using SetttlementRules.Web.Controllers;
+using Microsoft.AspNetCore.Mvc.Rendering;
 using SettlementRules.Core.HelperModels;
 using SettlementRules.Core.Logger;
 using SettlementRules.Core.Logger.Contracts;
@@ -15,7 +14,7 @@ using Microsoft.AspNetCore.Authorization;
 
 using Newtonsoft.Json;
 
-namespace SetttlementRules.Web.Controllers
+namespace SettlementRules.Web.Controllers
 {
     /// <summary>
     /// Every action, including the JSON paging endpoint, needs a signed-in user.
@@ -49,24 +48,22 @@ namespace SetttlementRules.Web.Controllers
                 ViewBag.Message = TempData["Message"].ToString();
             return View(participants);
         }
-        [Microsoft.AspNetCore.Mvc.HttpGet]
+        [HttpGet]
         public IActionResult CreateParticipant()
         {
             // Items show "name | number | bank", unlike BindViewBag, which shows only the account
             // name.
-            ViewBag.Accounts = _accountRequestHandler.GetAccounts().Select(b =>
+            ViewBag.Accounts = _accountRequestHandler.GetAccounts().Select(b => new SelectListItem
             {
-                var selectItem = new Microsoft.AspNetCore.Mvc.Rendering.SelectListItem();
-                selectItem.Text = b.AccountName + " | " + b.AccountNumber + " | " + b.BankName;
-                selectItem.Value = b.ID.ToString();
-                return selectItem;
+                Text = b.AccountName + " | " + b.AccountNumber + " | " + b.BankName,
+                Value = b.ID.ToString()
             });
             return View();
         }
 
-        [Microsoft.AspNetCore.Mvc.HttpPost]
-        [Microsoft.AspNetCore.Mvc.ValidateAntiForgeryToken]
-        public IActionResult CreateParticipant([Microsoft.AspNetCore.Mvc.FromForm] CreateParticipantViewModel model)
+        [HttpPost]
+        [ValidateAntiForgeryToken]
+        public IActionResult CreateParticipant([FromForm] CreateParticipantViewModel model)
         {
             try
             {
@@ -102,17 +99,17 @@ namespace SetttlementRules.Web.Controllers
                 return View();
             }
         }
-        [Microsoft.AspNetCore.Mvc.HttpGet]
-        public IActionResult Edit([Microsoft.AspNetCore.Mvc.FromRoute]int id)
+        [HttpGet]
+        public IActionResult Edit([FromRoute]int id)
         {
             BindViewBag();
             var participant = _participantRequestHandler.GetParticipant(id);
             return View(participant);
         }
 
-        [Microsoft.AspNetCore.Mvc.HttpPost]
-        [Microsoft.AspNetCore.Mvc.ValidateAntiForgeryToken]
-        public IActionResult Edit([Microsoft.AspNetCore.Mvc.FromForm]ParticipantDetailsModel model)
+        [HttpPost]
+        [ValidateAntiForgeryToken]
+        public IActionResult Edit([FromForm]ParticipantDetailsModel model)
         {
             try
             {
@@ -136,7 +133,7 @@ namespace SetttlementRules.Web.Controllers
                 }
 
             }
-            catch (SettlementRules.Core.Exceptions.ParticipantAlreadyExistException ex)
+            catch (Core.Exceptions.ParticipantAlreadyExistException ex)
             {
                 BindViewBag();
                 ViewBag.Error = $"Error!! {ex.Message}";
@@ -162,7 +159,7 @@ namespace SetttlementRules.Web.Controllers
                 BankName= a.BankName,
                 Id = a.ID
             });
-            ViewBag.Accounts = new Microsoft.AspNetCore.Mvc.Rendering.SelectList(availableAccounts, "Id", "AccountName");
+            ViewBag.Accounts = new SelectList(availableAccounts, "Id", "AccountName");
         }
         /// <summary>
         /// Returns the same page data as Index, as JSON, so a page can load further pages without a

@@ -3,6 +3,7 @@ using System.Linq;
 using Hangfire;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
@@ -18,9 +19,9 @@ using SettlementRules.Web.Controllers.Handlers.Contracts;
 using SettlementRules.Core.Utilities;
 using SettlementRules.Web.Models.ViewModels;
 
-namespace SetttlementRules.Web.Controllers
+namespace SettlementRules.Web.Controllers
 {
-    [Microsoft.AspNetCore.Authorization.Authorize]
+    [Authorize]
     public class SettlementRuleController : Controller
     {
         private readonly IRuleRequestHandler _ruleRequestHandler;
