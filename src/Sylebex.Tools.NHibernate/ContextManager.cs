@@ -53,19 +53,17 @@ namespace Sylebex.Tools.NHibernate
         {
             if (IsInWebContext())
             {
-                object cm = currentHttpContext;
-                Type T1 = cm.GetType();
-                object value = T1.GetProperty("Items", BindingFlags.Public | BindingFlags.Instance).GetValue(cm) as IDictionary;
+                object context = currentHttpContext;
+                IDictionary items = context.GetType().GetProperty("Items", BindingFlags.Public | BindingFlags.Instance).GetValue(context) as IDictionary;
                 // A missing key yields null, so asking for a value type T throws on unboxing
                 // rather than returning default.
-                return (T)((IDictionary)value)[key];
+                return (T)items[key];
             }
             else
             {
                 MethodInfo getDataMethod = callContext.GetMethod("GetData");
-                object[] parms = new string[] { key };
                 // CallContext data flows with the logical call rather than the thread.
-                return (T)getDataMethod.Invoke(null, parms);
+                return (T)getDataMethod.Invoke(null, new object[] { key });
             }
         }
 
@@ -73,10 +71,9 @@ namespace Sylebex.Tools.NHibernate
         {
             if (IsInWebContext())
             {
-                object cm = currentHttpContext;
-                Type T1 = cm.GetType();
-                IDictionary dict = T1.GetProperty("Items", BindingFlags.Public | BindingFlags.Instance).GetValue(cm) as IDictionary;
-                dict[key] = value;
+                object context = currentHttpContext;
+                IDictionary items = context.GetType().GetProperty("Items", BindingFlags.Public | BindingFlags.Instance).GetValue(context) as IDictionary;
+                items[key] = value;
             }
             else
             {
