@@ -50,16 +50,16 @@ namespace SettlementRules.Core.CoreServices
         /// </summary>
         public AccountDetailsVM GetAccountDetails(int page, int take)
         {
-            var collectionSize = page < 2 ? 0 : (take * page) - take;
+            var skip = page < 2 ? 0 : (take * page) - take;
             var result = new AccountDetailsVM
             {
-                accounts = _accountManager.GetAccounts(collectionSize, take).Select(x => new AccountDetailsModel { ID = x.Id, AccountName = x.AccountName,
+                accounts = _accountManager.GetAccounts(skip, take).Select(x => new AccountDetailsModel { ID = x.Id, AccountName = x.AccountName,
                 AccountNumber = x.AccountNumber, BankId = x.Banks.Id, BankName = x.Banks.Name, DateCreated = x.CreatedAtUtc.ToString("dd MMM yyyy") })
             };
-            var RowCount = _accountManager.GetAggregate().First().RowCount;
-            double pageCount = (double)RowCount / (double)take;
-            result.DataSize = RowCount;
-            result.PageSize = pageCount < 1 && RowCount >= 1 ? 1 : (int)Math.Ceiling(pageCount);
+            var rowCount = _accountManager.GetAggregate().First().RowCount;
+            double pageCount = (double)rowCount / take;
+            result.DataSize = rowCount;
+            result.PageSize = pageCount < 1 && rowCount >= 1 ? 1 : (int)Math.Ceiling(pageCount);
             return result;
         }
 

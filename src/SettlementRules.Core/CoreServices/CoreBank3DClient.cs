@@ -108,17 +108,17 @@ namespace SettlementRules.Core.CoreServices
             var recordStat = _bank3DClientManager.GetAggregate();
             // First() throws if the aggregate query returns no rows.
             long dataSize = recordStat.First().RowCount;
-            double pagePercent = (double)dataSize / (double)take;
+            double pageCount = (double)dataSize / take;
             var pageSize = 0;
             // The page count is records divided by take, rounded up. For example, 25 records at
             // take 10 give 3 pages, 1 to 10 records give 1 page, and 0 records give 0 pages.
-            if(pagePercent < 1 && dataSize >=1)
+            if(pageCount < 1 && dataSize >=1)
             {
                 pageSize = 1; //Where we have just 1 page
             }
             else
             {
-                pageSize = (int)Math.Ceiling(pagePercent);
+                pageSize = (int)Math.Ceiling(pageCount);
             }
             result.DataSize = dataSize;
             result.PageSize = pageSize;

@@ -232,18 +232,18 @@ namespace SettlementRules.Core.CoreServices
                     throw new NoRecordFoundException($"Status verification: Rule code {computeRuleRequest.RuleCode} not found.");
                 }
 
-                var _apiClient = _clientFactory.CreateClient();
+                var apiClient = _clientFactory.CreateClient();
                 var token = await GetToken(new ComputeRuleResponseModel
                 {
                     ClientId = ruleDetail.ClientId,
                     ClientSecret = ruleDetail.ClientSecret
                 });
-                _apiClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token.AuthToken);
+                apiClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token.AuthToken);
                 var paymentResponse = JsonConvert.DeserializeObject<SettlementResponseModel>(settlementLog.ProviderResponse);
                 // The status URL is built from the payment id in the stored provider response, as
                 // PaymentUrl/{id}/status.
                 var url = $"{_apiSettings.PaymentUrl}/{paymentResponse.Id}/status";
-                var verificationResponse = await _apiClient.GetAsync(url);
+                var verificationResponse = await apiClient.GetAsync(url);
                 verificationResponse.EnsureSuccessStatusCode();
                 var paymentVerificationResult = JsonConvert.DeserializeObject<SettlementResponseModel>(await verificationResponse.Content.ReadAsStringAsync());
 
@@ -251,39 +251,37 @@ namespace SettlementRules.Core.CoreServices
                 // are matched to it by Reference.
                 var providerRequest = JsonConvert.DeserializeObject<SettlementRequestModel>(settlementLog.ProviderRequest);
                 var transactionLogs = new List<SettlementTransactionLog>();
-                foreach (var parties in paymentVerificationResult.Parties)
+                foreach (var party in paymentVerificationResult.Parties)
                 {
-                    // This local log is the transaction record and hides the file logger inside
-                    // the loop. The Info call after the loop uses the logger.
-                    var log = new SettlementTransactionLog();
+                    var transactionLog = new SettlementTransactionLog();
                     // SingleOrDefault throws when two request parties share the reference, and
                     // that fails the whole record.
                     var amount = providerRequest.Parties
-                        .Where(x => x.Reference == parties.Reference)
+                        .Where(x => x.Reference == party.Reference)
                         .SingleOrDefault()
                         .Amount;
 
-                    log.UpdatedAtUtc = DateTime.UtcNow;
-                    log.CreatedAtUtc = DateTime.UtcNow;
-                    log.BatchRef = providerRequest.BatchReference;
-                    log.Client = new Client { Id = ruleDetail.SettlementEngineClientId };
-                    log.RuleCode = computeRuleRequest.RuleCode;
-                    log.StatusDescription = parties.Status.Description;
-                    log.StatusCode = parties.Status.Code;
-                    log.Bank3DPaymentId = parties.Id;
-                    log.ItemRef = parties.Reference;
+                    transactionLog.UpdatedAtUtc = DateTime.UtcNow;
+                    transactionLog.CreatedAtUtc = DateTime.UtcNow;
+                    transactionLog.BatchRef = providerRequest.BatchReference;
+                    transactionLog.Client = new Client { Id = ruleDetail.SettlementEngineClientId };
+                    transactionLog.RuleCode = computeRuleRequest.RuleCode;
+                    transactionLog.StatusDescription = party.Status.Description;
+                    transactionLog.StatusCode = party.Status.Code;
+                    transactionLog.Bank3DPaymentId = party.Id;
+                    transactionLog.ItemRef = party.Reference;
                     // Zero-amount parties are flagged presettled. UpdatePaymentTransactionLog
                     // later marks them PAID once any party in the batch is paid.
-                    log.IsPresettled = amount == 0.0M;
-                    log.MerchantRef = settlementLog.MerchantRef;
-                    log.SettlementLogs = new SettlementLog { Id = settlementLog.Id };
+                    transactionLog.IsPresettled = amount == 0.0M;
+                    transactionLog.MerchantRef = settlementLog.MerchantRef;
+                    transactionLog.SettlementLogs = new SettlementLog { Id = settlementLog.Id };
                     // The reference must contain a '-' followed by an integer. For example,
                     // "AB-42" and "AB-42-7" both give 42. Otherwise Split or Convert throws and
                     // the record fails.
-                    log.RuleParties = new RuleParties { Id = Convert.ToInt32(parties.Reference.Split('-')[1]) };
-                    log.SettlementAmount = amount;
+                    transactionLog.RuleParties = new RuleParties { Id = Convert.ToInt32(party.Reference.Split('-')[1]) };
+                    transactionLog.SettlementAmount = amount;
 
-                    transactionLogs.Add(log);
+                    transactionLogs.Add(transactionLog);
                 }
 
                 // All logs are saved in one call after the loop, so a failure on any party saves
@@ -326,38 +324,38 @@ namespace SettlementRules.Core.CoreServices
                     throw new NoRecordFoundException($"Status verification: Rule code {computeRuleRequest.RuleCode} not found.");
                 }
 
-                var _apiClient = _clientFactory.CreateClient();
+                var apiClient = _clientFactory.CreateClient();
                 var token = await GetToken(new ComputeRuleResponseModel
                 {
                     ClientId = ruleDetail.ClientId,
                     ClientSecret = ruleDetail.ClientSecret
                 });
-                _apiClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token.AuthToken);
+                apiClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token.AuthToken);
                 var paymentResponse = JsonConvert.DeserializeObject<SettlementResponseModel>(settlementLog.ProviderResponse);
                 var url = $"{_apiSettings.PaymentUrl}/{paymentResponse.Id}/status";
-                var verificationResponse = await _apiClient.GetAsync(url);
+                var verificationResponse = await apiClient.GetAsync(url);
                 verificationResponse.EnsureSuccessStatusCode();
                 var paymentVerificationResult = JsonConvert.DeserializeObject<SettlementResponseModel>(await verificationResponse.Content.ReadAsStringAsync());
 
                 var providerRequest = JsonConvert.DeserializeObject<SettlementRequestModel>(settlementLog.ProviderRequest);
                 bool presettlementSuccessful = false;
                 var transactionLogs = new List<SettlementTransactionLog>();
-                foreach (var parties in paymentVerificationResult.Parties)
+                foreach (var party in paymentVerificationResult.Parties)
                 {
                     //Validate status update against existing system defined status
-                    var canConvert = System.Enum.TryParse(parties.Status.Code, true, out PaymentStatus paymentStatus);
-                    if(!canConvert) throw new Exception($"Unable to convert Bank3D payment status code {parties.Status.Code}");
+                    var canConvert = System.Enum.TryParse(party.Status.Code, true, out PaymentStatus paymentStatus);
+                    if(!canConvert) throw new Exception($"Unable to convert Bank3D payment status code {party.Status.Code}");
 
                     // A single "paid" party, in any letter case, is enough to trigger the
                     // presettled update below.
-                    if(parties.Status.Code.ToLower() == "paid")
+                    if(party.Status.Code.ToLower() == "paid")
                     {
                         presettlementSuccessful = true;
                     }
 
-                    var item = _coreSettlementTransactionLog.GetTransactionLog(parties.Reference);
-                    item.StatusCode = parties.Status.Code;
-                    item.StatusDescription = parties.Status.Description;
+                    var item = _coreSettlementTransactionLog.GetTransactionLog(party.Reference);
+                    item.StatusCode = party.Status.Code;
+                    item.StatusDescription = party.Status.Description;
                     item.PaymentStatusId = (int)paymentStatus;
 
                     transactionLogs.Add(item);
@@ -371,12 +369,11 @@ namespace SettlementRules.Core.CoreServices
                     var presettledPayments = _coreSettlementTransactionLog.GetPresettledTransactionsByBatchRef(providerRequest.BatchReference);
                     foreach (var presettled in presettledPayments)
                     {
-                        var log = presettled;
-                        log.StatusCode = PaymentStatus.PAID.ToString();
-                        log.StatusDescription = EnumHelper.ToDescription(PaymentStatus.PAID);
-                        log.PaymentStatusId = (int)PaymentStatus.PAID;
+                        presettled.StatusCode = PaymentStatus.PAID.ToString();
+                        presettled.StatusDescription = EnumHelper.ToDescription(PaymentStatus.PAID);
+                        presettled.PaymentStatusId = (int)PaymentStatus.PAID;
 
-                        transactionLogs.Add(log);
+                        transactionLogs.Add(presettled);
                     }
                 }
 

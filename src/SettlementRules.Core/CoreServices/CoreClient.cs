@@ -73,30 +73,30 @@ namespace SettlementRules.Core.CoreServices {
         {
             // Rows to skip before this page, e.g. page 3 with take 10 skips 20; page 0 or 1 skips
             // 0.
-            var collectionSize = page < 2 ? 0 : (take * page) - take;
+            var skip = page < 2 ? 0 : (take * page) - take;
             var result = new ClientDetailsVM
             {
-                clients= _clientManager.GetClients(collectionSize,take).Select(x => new ClientDetailsModel { Id = x.Id, Name = x.Name, ClientCode = x.Code,SecretKey=x.SecretKey, DateCreated = x.CreatedAtUtc.ToString("dd MMM yyyy") })
+                clients= _clientManager.GetClients(skip,take).Select(x => new ClientDetailsModel { Id = x.Id, Name = x.Name, ClientCode = x.Code,SecretKey=x.SecretKey, DateCreated = x.CreatedAtUtc.ToString("dd MMM yyyy") })
             };
 
             // The total row count comes from the first aggregate row; an empty aggregate result
             // makes First throw.
-            var RowCount = _clientManager.GetAggregate().First().RowCount;
+            var rowCount = _clientManager.GetAggregate().First().RowCount;
             // A take of 0 gives infinity or NaN here instead of an exception, because the division
             // is in double.
-            double pageCount = (double)RowCount / (double)take;
-            int _PageCount = 0;
+            double pageCount = (double)rowCount / take;
+            int totalPages = 0;
             // With fewer rows than one page the count is forced to 1, e.g. 4 rows at take 10 gives
             // 1; 0 rows gives 0, and 25 rows at take 10 gives 3.
-            if (pageCount < 1 && RowCount >= 1)
+            if (pageCount < 1 && rowCount >= 1)
             {
-                _PageCount = 1;
+                totalPages = 1;
             } else
             {
-                _PageCount = (int)Math.Ceiling(pageCount);
+                totalPages = (int)Math.Ceiling(pageCount);
             }
-            result.DataSize = RowCount;
-            result.PageSize = _PageCount;
+            result.DataSize = rowCount;
+            result.PageSize = totalPages;
             return result;
         }
 
@@ -109,8 +109,8 @@ namespace SettlementRules.Core.CoreServices {
             var result = _clientManager.GetClientDetails(model.ClientCode);
             // An unknown client code returns false rather than throwing.
             if (result == null) return false;
-            var test = Util.ComputeHash(result.Code, result.SecretKey);
-            if(model.hmac!=test) return false;
+            var hash = Util.ComputeHash(result.Code, result.SecretKey);
+            if(model.hmac!=hash) return false;
             return true;
         }
 

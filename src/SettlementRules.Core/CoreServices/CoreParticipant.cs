@@ -59,25 +59,25 @@ namespace SettlementRules.Core.CoreServices
         /// </summary>
         public ParticipantDetailsVM GetParticipantsDetails(int page, int take)
         {
-            var collectionSize = page < 2 ? 0 : (take * page) - take;
+            var skip = page < 2 ? 0 : (take * page) - take;
             var result = new ParticipantDetailsVM
             {
-                participants = _participantManager.GetParticipants(collectionSize,take).Select(x => new ParticipantDetailsModel { ID = x.Id,AccountName=x.AccountDetails.AccountName,
+                participants = _participantManager.GetParticipants(skip,take).Select(x => new ParticipantDetailsModel { ID = x.Id,AccountName=x.AccountDetails.AccountName,
                 AccountNumber=x.AccountDetails.AccountNumber,AccountDetailId=x.AccountDetails.Id, Name=x.Name,Description=x.Description, DateCreated = x.CreatedAtUtc.ToString("dd MMM yyyy") })
             };
-            var RowCount = _participantManager.GetAggregate().First().RowCount;
-            double pageCount = (double)RowCount / (double)take;
-            int _PageCount = 0;
-            if (pageCount < 1 && RowCount >= 1)
+            var rowCount = _participantManager.GetAggregate().First().RowCount;
+            double pageCount = (double)rowCount / take;
+            int totalPages = 0;
+            if (pageCount < 1 && rowCount >= 1)
             {
-                _PageCount = 1;
+                totalPages = 1;
             }
             else
             {
-                _PageCount = (int)Math.Ceiling(pageCount);
+                totalPages = (int)Math.Ceiling(pageCount);
             }
-            result.DataSize = RowCount;
-            result.PageSize = _PageCount;
+            result.DataSize = rowCount;
+            result.PageSize = totalPages;
             return result;
         }
 

@@ -129,15 +129,15 @@ namespace SettlementRules.Core.CoreServices
                 string settlementTime = string.Empty;
                 if (!string.IsNullOrEmpty(model.SettlementDate))
                 {
-                    var dateAsString = Convert.ToDateTime(model.SettlementDate);
+                    var settlementDate = Convert.ToDateTime(model.SettlementDate);
                     // A one-minute grace period allows for request latency; anything older is
                     // rejected.
-                    if (dateAsString < DateTime.Now.AddMinutes(-1))
+                    if (settlementDate < DateTime.Now.AddMinutes(-1))
                     {
                         throw new Exception("DateTime has passed, only current date time and future date is allowed");
                     }
                     // The time is converted to UTC to match the Z suffix.
-                    settlementTime = dateAsString.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+                    settlementTime = settlementDate.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
                 }
                 else
                 {
@@ -163,14 +163,14 @@ namespace SettlementRules.Core.CoreServices
                     // party gets 1000 - 50 = 950.
                     if (party.FlatShare > 0.0M)
                     {
-                        val = Math.Round((decimal)model.NumberofTransactions * party.FlatShare,4);
+                        val = Math.Round(model.NumberofTransactions * party.FlatShare,4);
                     }
                     else
                     {
                         // Every non-flat party receives the full remainder, so the total balances
                         // only when flat shares equal the deductions and there is at most one such
                         // party.
-                        val = Math.Round((model.Amount- (_computeRuleSettings.CBSZenberaUniversityDeduction*(decimal)model.NumberofTransactions)),4);
+                        val = Math.Round((model.Amount- (_computeRuleSettings.CBSZenberaUniversityDeduction*model.NumberofTransactions)),4);
                     }
                     if (val < 0.0M)
                     {
@@ -210,18 +210,18 @@ namespace SettlementRules.Core.CoreServices
                 string settlementTime = string.Empty;
                 if (!string.IsNullOrEmpty(model.SettlementDate))
                 {
-                    var dateAsString = Convert.ToDateTime(model.SettlementDate);
-                    if (dateAsString < DateTime.Now.AddMinutes(-1))
+                    var settlementDate = Convert.ToDateTime(model.SettlementDate);
+                    if (settlementDate < DateTime.Now.AddMinutes(-1))
                     {
                         throw new Exception("DateTime has passed, only current date time and future date is allowed");
                     }
-                    settlementTime = dateAsString.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+                    settlementTime = settlementDate.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
                 }
                 else
                 {
                     throw new Exception("Unable to get Settlement Date");
                 }
-                var percentageSum = 0.0M;
+                var sum = 0.0M;
                 ruleModel = new ComputeRuleResponseModel();
                 ruleModel.Rulename = ruleDetail.RuleName;
                 ruleModel.Rulecode = ruleDetail.RuleCode;
@@ -242,7 +242,7 @@ namespace SettlementRules.Core.CoreServices
                     // Example: 25% of 1000 plus flat 10 gives 260. Rounding happens before the
                     // flat share is added.
                     var val = Math.Round(((party.PercentageShare/100.0M)*model.Amount),4)+party.FlatShare;
-                    percentageSum = percentageSum + val;
+                    sum = sum + val;
                     var ruleParty = new ComputeRulePartiesResponseModel{Amount=val,Ispresettled=party.IsPresettled,Participantname=party.Name,Accountname=party.AccountName,
                     Accountnumber=party.AccountNumber,Bankcode=party.Code, ParticipantId = party.ParticipantId, RulePartyId = party.RulePartyId };
                     // The negative check runs after the sum is updated, but it throws, so no
@@ -256,7 +256,7 @@ namespace SettlementRules.Core.CoreServices
                 
                 // Exact equality, so percentages whose rounded parts do not total the amount are
                 // rejected, e.g. three parties at 33.3333% each.
-                if (percentageSum != model.Amount)
+                if (sum != model.Amount)
                 {
                     throw new ComputedAmountNotEqualSplitAmount("Computed values does not equal to the split Amount");
                 }
@@ -286,12 +286,12 @@ namespace SettlementRules.Core.CoreServices
                 string settlementTime = string.Empty;
                 if (!string.IsNullOrEmpty(model.SettlementDate))
                 {
-                    var dateAsString = Convert.ToDateTime(model.SettlementDate);
-                    if (dateAsString < DateTime.Now.AddMinutes(-1))
+                    var settlementDate = Convert.ToDateTime(model.SettlementDate);
+                    if (settlementDate < DateTime.Now.AddMinutes(-1))
                     {
                         throw new Exception("DateTime has passed, only current date time and future date is allowed");
                     }
-                    settlementTime = dateAsString.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+                    settlementTime = settlementDate.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
                 }
                 else
                 {
@@ -319,13 +319,13 @@ namespace SettlementRules.Core.CoreServices
                     if (party.FlatShare > 0.0M)
                     {
                         // Rounded to 4 decimal places, as the remainder below.
-                        val = Math.Round((decimal)model.NumberofTransactions * party.FlatShare,4);
+                        val = Math.Round(model.NumberofTransactions * party.FlatShare,4);
                     }
                     else
                     { 
                         // Example: amount 500, deduction 2, 100 transactions: this party gets 300.
                         // A negative remainder is rejected below.
-                        val =Math.Round((model.Amount- (ruleDetail.Deduction * (decimal)model.NumberofTransactions)),4);
+                        val =Math.Round((model.Amount- (ruleDetail.Deduction * model.NumberofTransactions)),4);
                     }
                     if(val < 0.0M)
                     {
@@ -362,18 +362,18 @@ namespace SettlementRules.Core.CoreServices
                 string settlementTime = string.Empty;
                 if (!string.IsNullOrEmpty(model.SettlementDate))
                 {
-                    var dateAsString = Convert.ToDateTime(model.SettlementDate);
-                    if (dateAsString < DateTime.Now.AddMinutes(-1))
+                    var settlementDate = Convert.ToDateTime(model.SettlementDate);
+                    if (settlementDate < DateTime.Now.AddMinutes(-1))
                     {
                         throw new Exception("DateTime has passed, only current date time and future date is allowed");
                     }
-                    settlementTime = dateAsString.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+                    settlementTime = settlementDate.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
                 }
                 else
                 {
                     throw new Exception("Unable to get Settlement Date");
                 }
-                var percentageSum = 0.0M;
+                var sum = 0.0M;
                 ruleModel = new ComputeRuleResponseModel();
                 ruleModel.Rulename = ruleDetail.RuleName;
                 ruleModel.Rulecode = ruleDetail.RuleCode;
@@ -388,17 +388,17 @@ namespace SettlementRules.Core.CoreServices
                 ruleModel.CorporateId = ruleDetail.CorporateId;
                 ruleModel.ClientSecret = ruleDetail.ClientSecret;
                 List<ComputeRulePartiesResponseModel> ruleParties = new List<ComputeRulePartiesResponseModel>();
-                // sumFlat starts as the full amount and drops by each flat payout, leaving the
+                // remainder starts as the full amount and drops by each flat payout, leaving the
                 // base for the percentage shares.
-                decimal sumFlat = model.Amount;
+                decimal remainder = model.Amount;
 
                 foreach (var party in parties.Where(x=>x.FlatShare>0.0M))
                 {
                     // Example: flat 2 over 50 transactions gives 100. From 1000, 900 is left for
                     // the percentages.
-                    var val = Math.Round(party.FlatShare * (decimal)model.NumberofTransactions,4);
-                    sumFlat = sumFlat - val;
-                    percentageSum = percentageSum + val;
+                    var val = Math.Round(party.FlatShare * model.NumberofTransactions,4);
+                    remainder = remainder - val;
+                    sum = sum + val;
                     var ruleParty = new ComputeRulePartiesResponseModel
                     {
                         Amount = val,
@@ -418,15 +418,15 @@ namespace SettlementRules.Core.CoreServices
                 }
                 // A party with both a flat and a percentage share appears in both passes and is
                 // paid twice.
-                var dividenForPercentages = parties.Where(x => x.PercentageShare > 0.0M);               
-                var tempPercentageSum = 0.0M;
-                foreach (var party in dividenForPercentages)
+                var percentageParties = parties.Where(x => x.PercentageShare > 0.0M);               
+                var percentageShareSum = 0.0M;
+                foreach (var party in percentageParties)
                 {
                     // Example: 40% of a 900 remainder gives 360. A negative remainder gives
                     // negative values, which throw.
-                    var val = Math.Round(party.PercentageShare / 100.0M * sumFlat,4);
-                    percentageSum = percentageSum + val;
-                    tempPercentageSum = tempPercentageSum + party.PercentageShare;
+                    var val = Math.Round(party.PercentageShare / 100.0M * remainder,4);
+                    sum = sum + val;
+                    percentageShareSum = percentageShareSum + party.PercentageShare;
                     var ruleParty = new ComputeRulePartiesResponseModel
                     {
                         Amount = val,
@@ -446,12 +446,12 @@ namespace SettlementRules.Core.CoreServices
                 }
                 // This check runs only after every party has been computed, so with a wrong
                 // configuration the work above is wasted rather than skipped.
-                if (Percentage != tempPercentageSum)
+                if (Percentage != percentageShareSum)
                 {
                     throw new InvalidPercentageConfigurationException("Total percentage for parties is not equal to 100%");
                 }
                 
-                if (percentageSum != model.Amount)
+                if (sum != model.Amount)
                 {
                     throw new ComputedAmountNotEqualSplitAmount("Computed values does not equal to the split Amount");
                 }

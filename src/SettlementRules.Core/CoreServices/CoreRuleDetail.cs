@@ -121,29 +121,29 @@ namespace SettlementRules.Core.CoreServices
             };
 
             var queryResult = _ruleDetailsManager.GetAggregate().First();
-            var datalength = queryResult.RowCount;
+            var rowCount = queryResult.RowCount;
 
             // Page count is the row count divided by take, rounded up. Example: 25 rows, take 10
             // gives 3 pages; 0 rows gives 0. A take of 0 yields Infinity and the cast gives no
             // usable count.
-            var filterResult = (double)datalength / take;
-            int calcPageSize = 0;
+            var pageCount = (double)rowCount / take;
+            int totalPages = 0;
 
-            if (filterResult < 1)
+            if (pageCount < 1)
             {
-                if (datalength >= 1)
+                if (rowCount >= 1)
                 {
-                    calcPageSize = 1;
+                    totalPages = 1;
                 }
             }
             else
             {
-                calcPageSize = (int)Math.Ceiling(filterResult);
+                totalPages = (int)Math.Ceiling(pageCount);
             }
 
 
-            result.DataSize = datalength;
-            result.PageSize = calcPageSize;
+            result.DataSize = rowCount;
+            result.PageSize = totalPages;
 
             return result;
         }

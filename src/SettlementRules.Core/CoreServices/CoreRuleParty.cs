@@ -66,8 +66,7 @@ namespace SettlementRules.Core.CoreServices
 
         public RulePartiesDetailsModel GetParty(long partyId)
         {
-            var partyDetails = _rulePartiesManager.GetRuleParty(partyId);
-            return partyDetails;
+            return _rulePartiesManager.GetRuleParty(partyId);
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace SettlementRules.Core.Logger
     /// </summary>
     public class Log4netLogger : ILogger
     {
-        private static readonly ILog log = LogManager.GetLogger(Assembly.GetCallingAssembly(), typeof(SettlementRules.Core.Logger.Log4netLogger).Namespace.ToString());
+        private static readonly ILog log = LogManager.GetLogger(Assembly.GetCallingAssembly(), typeof(Log4netLogger).Namespace);
 
         public void Debug(string message)
         {

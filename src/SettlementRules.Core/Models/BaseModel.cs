@@ -10,7 +10,7 @@ namespace SettlementRules.Core.Models
         private DateTime _createdUtc;
         private DateTime? _updatedAtUtc;
 
-        public virtual System.DateTime CreatedAtUtc
+        public virtual DateTime CreatedAtUtc
         {
             get
             {

@@ -17,16 +17,16 @@ namespace SettlementRules.Core.Repositories
     /// </summary>
     public class Repository<T> : IRepository<T> where T : class
     {
-        private readonly ITransactionManager _transaction;
+        private readonly ITransactionManager _transactionManager;
 
-        public Repository(ITransactionManager transaction)
+        public Repository(ITransactionManager transactionManager)
         {
-            _transaction = transaction;
+            _transactionManager = transactionManager;
         }
 
         public T Get(long id)
         {
-            return _transaction.GetSession().Get<T>(id);
+            return _transactionManager.GetSession().Get<T>(id);
         }
 
         /// <summary>
@@ -35,16 +35,16 @@ namespace SettlementRules.Core.Repositories
         /// </summary>
         public void Add(T entity)
         {
-            _transaction.GetSession().Save(entity);
+            _transactionManager.GetSession().Save(entity);
         }
 
         public void Update(T entity)
         {
             // Each update runs in its own transaction and is committed at once.
-            using (var o = _transaction.GetSession().BeginTransaction())
+            using (var transaction = _transactionManager.GetSession().BeginTransaction())
             {
-                _transaction.GetSession().Update(entity);
-                o.Commit();
+                _transactionManager.GetSession().Update(entity);
+                transaction.Commit();
             }
         }
 
@@ -53,14 +53,14 @@ namespace SettlementRules.Core.Repositories
         /// </summary>
         public void Update(IEnumerable<T> entity)
         {
-            using (var o = _transaction.GetSession().BeginTransaction())
+            using (var transaction = _transactionManager.GetSession().BeginTransaction())
             {
             
                 foreach (var e in entity)
                 {
-                    _transaction.GetSession().Update(e);
+                    _transactionManager.GetSession().Update(e);
                 }
-                o.Commit();
+                transaction.Commit();
             }
         }
 
@@ -69,7 +69,7 @@ namespace SettlementRules.Core.Repositories
         /// </summary>
         public IEnumerable<T> Get(Expression<Func<T, bool>> predicate)
         {
-            return _transaction.GetSession().Query<T>().Where(predicate).ToList();
+            return _transactionManager.GetSession().Query<T>().Where(predicate).ToList();
         }
 
         /// <summary>
@@ -78,13 +78,13 @@ namespace SettlementRules.Core.Repositories
         /// </summary>
         public void Add(IEnumerable<T> entity)
         {
-            using (var o = _transaction.GetSession().BeginTransaction())
+            using (var transaction = _transactionManager.GetSession().BeginTransaction())
             {
                 foreach (var e in entity)
                 {
-                    _transaction.GetSession().Save((e));
+                    _transactionManager.GetSession().Save(e);
                 }
-                o.Commit();
+                transaction.Commit();
             }
         }
 
@@ -107,7 +107,7 @@ namespace SettlementRules.Core.Repositories
         /// </summary>
         public ICriteria GetCriteria()
         {
-            return _transaction.GetSession().CreateCriteria<T>();
+            return _transactionManager.GetSession().CreateCriteria<T>();
         }
     }
 }

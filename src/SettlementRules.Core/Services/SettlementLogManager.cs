@@ -1,4 +1,5 @@
 using NHibernate.Linq;
+using SettlementRules.Core.Enums;
 using SettlementRules.Core.HelperModels;
 using SettlementRules.Core.Models;
 using SettlementRules.Core.Repositories;
@@ -37,12 +38,12 @@ namespace SettlementRules.Core.Services
         }
 
         /// <summary>
-        /// Logs with RequeryStatusId 2. Only the fields needed to resend and check a request are
+        /// Logs awaiting requery as old records. Only the fields needed to resend and check a request are
         /// projected.
         /// </summary>
         public IEnumerable<SettlementLogVM> GetUnverifiedOldPayments()
         {
-            return _transactionManager.GetSession().Query<SettlementLog>().Where(x => x.RequeryStatusId == 2)
+            return _transactionManager.GetSession().Query<SettlementLog>().Where(x => x.RequeryStatusId == (int)RequeryStatus.PendingOldRecord)
                  .Select(st => new SettlementLogVM
                  {
                      Id = st.Id,
@@ -55,11 +56,11 @@ namespace SettlementRules.Core.Services
         }
 
         /// <summary>
-        /// Same projection as above, for logs with RequeryStatusId 1.
+        /// Same projection as above, for logs awaiting requery.
         /// </summary>
         public IEnumerable<SettlementLogVM> GetUnverifiedPayments()
         {
-            return _transactionManager.GetSession().Query<SettlementLog>().Where(x => x.RequeryStatusId == 1)
+            return _transactionManager.GetSession().Query<SettlementLog>().Where(x => x.RequeryStatusId == (int)RequeryStatus.Pending)
                 .Select(st => new SettlementLogVM
                 {
                     Id = st.Id,
